@@ -1,0 +1,121 @@
+using WelvoRix.Misc;
+using WelvoRix.Misc.QuickConfig_DB;
+using WelvoRix.Pages;
+
+using static WelvoRix.Communication.BLE_CallbackHandler;
+
+using U_DevProxy = U_DeviceProxy;
+
+namespace WelvoRix.Controls
+{
+    public partial class ChannelQuickConfigFrame : ContentView
+    {
+        public int ch = -1;
+
+        QuickSetupPage parent;
+        private ConfigEntry entry;
+
+        public ChannelQuickConfigFrame(int _ch, QuickSetupPage _parent, ConfigEntry _entry)
+        {
+            InitializeComponent();
+
+            ch = _ch;
+            parent = _parent;
+            entry = _entry;
+
+            QuickConfigName_LB.Text = entry.name;
+        }
+
+        public void Hide()
+        {
+            QuickConfigName_LB.TextColor = Colors.LightGray;
+            config_PB.IsVisible = false;
+        }
+
+        public void Reset()
+        {
+            QuickConfigName_LB.TextColor = Colors.Black;
+            config_PB.IsVisible = false;
+            config_PB.Progress = 0;
+            checkImage.IsVisible = false;
+        }
+
+        public void Active()
+        {
+            QuickConfigName_LB.TextColor = Colors.Black;
+            config_PB.IsVisible = true;
+        }
+
+        public void ConfigureChannel()
+        {
+            U_DevProxy.channelCfg[ch].Type = entry.type;
+            U_DevProxy.channelCfg[ch].Label = entry.label;
+            U_DevProxy.channelCfg[ch].StartTime = TimeUtils.FromTimeHMS(TimeUtils.LocalTimezoneToDevice(TimeUtils.ToTimeHMS(entry.startime)));
+            U_DevProxy.channelCfg[ch].MeasurementInterval = entry.interval;
+            U_DevProxy.channelCfg[ch].WarmupPeriod = entry.warmup;
+            U_DevProxy.channelCfg[ch].Gain = entry.gain;
+            U_DevProxy.channelCfg[ch].Offset = entry.offset;
+
+            // Configure Modbus parameters
+            if (U_DevProxy.channelCfg[ch].Type == (int)Model.CHN_TYPE.MODBUS)
+            {
+                U_DevProxy.modbusCfg[ch].BusAddress = entry.modbus_address;
+                U_DevProxy.modbusCfg[ch].RegNumber = entry.modbus_register;
+                U_DevProxy.modbusCfg[ch].RegEnc = entry.modbus_encoding;
+                U_DevProxy.modbusCfg[ch].RegSrc = (short)entry.modbus_source;
+                U_DevProxy.modbusCfg[ch].ValueType = (short)entry.modbus_type;
+
+                if (entry.modbus_baud != U_DevProxy.modbusPortConfig.BaudRate)
+                {
+                    if (Messages.ModbusConfig.NewModbusConfig)
+                        U_DevProxy.modbusCfg[ch].BaudRateOverride = (short)(entry.modbus_baud / 100);
+                    else
+                        U_DevProxy.modbusPortConfig.BaudRate = (int)entry.modbus_baud;
+                }
+                else
+                {
+                    if (Messages.ModbusConfig.NewModbusConfig)
+                        U_DevProxy.modbusCfg[ch].BaudRateOverride = 0;
+                }
+
+                if (entry.modbus_parity != U_DevProxy.modbusPortConfig.Parity)
+                {
+                    if (Messages.ModbusConfig.NewModbusConfig)
+                        U_DevProxy.modbusCfg[ch].ParityOverride = (short)entry.modbus_parity;
+                    else
+                        U_DevProxy.modbusPortConfig.Parity = (int)entry.modbus_parity;
+                }
+                else if (Messages.ModbusConfig.NewModbusConfig)
+                    U_DevProxy.modbusCfg[ch].ParityOverride = 0;
+
+                U_DevProxy.ChannelTypeChanged(ch);
+            }
+        }
+
+        async void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
+        {
+            /* Set all other frames as old */
+            parent.QuickConfigStart();
+
+            /* Reset this frame */
+            Active();
+
+            /* Configure channel */
+            ConfigureChannel();
+
+            /* Animate PB */
+            config_PB.IsVisible = true;
+            for (float p = 0; p <= 1.0f; p += 0.25f)
+            {
+                config_PB.Progress = p;
+                await Task.Delay(200);
+            }
+
+            /* Show check image */
+            checkImage.IsVisible = true;
+
+            /* Stop animation on other frames */
+            parent.QuickConfigStop(this);
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using WelvoRix.Messages;
+using static WelvoRix.Messages.ModbusConfig;
+
+namespace WelvoRix.UI_Bindings {
+    class ModbusEncodingString_Binding : BindingUIProperty {
+        public ModbusEncodingString_Binding(Messages.ModbusConfig cfg) : base(cfg) {
+        }
+
+        public override string PropertyString {
+            get {
+                var _this = (ModbusConfig)bindingSource;
+                var stringIdx = 0;
+                try {
+                    stringIdx = RAW_TO_ENDIAN_ENC[(_this.ValueType, NewModbusConfig, _this.RegEnc)];
+                }
+                catch (Exception) {
+                }
+                return U_StringTable.ModbusValueEncodingStr[stringIdx];
+            }
+            set {
+                var _this = (ModbusConfig)bindingSource;
+                int regEnc = 0;
+                int valueType = 1;
+                foreach (var kp in U_StringTable.ModbusValueEncodingStr) {
+                    if (value?.Equals(kp.Value) == true) {
+                        regEnc = kp.Key;
+                        break;
+                    }
+                }
+                foreach (var kp in RAW_TO_ENDIAN_ENC) {
+                    var valueTypeTmp = kp.Key.ValueType;
+                    var cfg = kp.Key.UseNewModbusCfg;
+                    var regEncTmp = kp.Key.RegisterValueEncoding;
+                    var stringIdx = kp.Value;
+                    if (valueTypeTmp == _this.ValueType && cfg == NewModbusConfig && stringIdx == regEnc) {
+                        valueType = regEncTmp;
+                        break;
+                    }
+                }
+                _this.RegEnc = valueType;
+            }
+        }
+
+
+        // Each key is a combination of the following values:
+        // int ValueType - the value type of the channel
+        // bool UseNewModbusCfg - send the new modbus configuration if true, send the old modbus configuration if false
+        // int RegisterValueEncoding - the register encoding for new modbus configuration, 0 or 1 for old modbus configuration
+        // The value is the index of the string to display
+        static Dictionary<(int ValueType, bool UseNewModbusCfg, int RegisterValueEncoding), int> RAW_TO_ENDIAN_ENC
+            = new Dictionary<(int, bool, int), int>() {
+                { (0, false, 0), 0 },
+                { (0, false, 1), 0 },
+                { (0, true, 0), 0 },
+                { (0, true, 1), 0 },
+                { (0, true, 2), 2 },
+                { (0, true, 3), 2 },
+
+                { (1, false, 0), 1 },
+                { (1, false, 1), 0 },
+                { (1, true, 0), 1 },
+                { (1, true, 1), 0 },
+                { (1, true, 2), 2 },
+                { (1, true, 3), 3 },
+
+                { (3, false, 0), 0 },
+                { (3, false, 1), 1 },
+
+                { (3, true, 0), 0 },
+                { (3, true, 1), 1 },
+                { (3, true, 2), 2 },
+                { (3, true, 3), 3 },
+
+                { (5, false, 0), 1 },
+                { (5, false, 1), 0 },
+                { (5, true, 0), 1 },
+                { (5, true, 1), 0 },
+                { (5, true, 2), 2 },
+                { (5, true, 3), 3 },
+
+                { (4, false, 0), 1 },
+                { (4, false, 1), 0 },
+                { (4, true, 0), 1 },
+                { (4, true, 1), 0 },
+                { (4, true, 2), 2 },
+                { (4, true, 3), 3 },
+        };
+    }
+}

@@ -1,0 +1,19 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+using WelvoRix.Resources;
+using WelvoRix.ViewModels;
+using WelvoRix.DataModels;
+
+namespace WelvoRix.Controls;
+
+public partial class Config_Entry : ContentView
+{
+
+	public Config_Entry()
+	{
+		InitializeComponent();
+	}
+
+}
