@@ -47,6 +47,7 @@ namespace WelvoRix.Commands
                 {
                     takeSampleCmd = null;
                     retVal = U_ErrorCode.ERR_NO_CONNECTION;
+                    UHostComms.CommsUnlock("SampleCmd");
                 }
             }
             else

@@ -377,7 +377,7 @@ namespace WelvoRix
 
         public static bool ConnectedToDevice()
         {
-            bool res = connected && (U_DeviceProxy.versionBlock.Type != U_DeviceVersionBlock.DEVICE_APP_TYPE.V_UNKNOWN);
+            bool res = connected && (U_DeviceProxy.versionBlock.Type != U_DeviceVersionBlock.DEVICE_APP_TYPE.APP_UNKNOWN);
             return res;
         }
         /// <summary>

@@ -565,6 +565,11 @@ namespace WelvoRix.Messages
             }
             return MEASUREMENT_COMMAND_MAX_1;
         }
+
+        public void ValidateMeasurementCommand()
+        {
+            MeasurementCommand = Math.Clamp(MeasurementCommand, MEASUREMENT_COMMAND_MIN, MEASUREMENT_COMMAND_MAX());
+        }
     }
 
     #endregion
