@@ -1,10 +1,8 @@
 using WelvoRix.Misc;
-using WelvoRix.Misc.QuickConfig_DB;
+using static WelvoRix.Misc.QuickConfig_DB;
 using WelvoRix.Pages;
 
-using static WelvoRix.Communication.BLE_CallbackHandler;
-
-using U_DevProxy = U_DeviceProxy;
+using U_DevProxy = WelvoRix.U_DeviceProxy;
 
 namespace WelvoRix.Controls
 {
@@ -81,7 +79,7 @@ namespace WelvoRix.Controls
                 if (entry.modbus_parity != U_DevProxy.modbusPortConfig.Parity)
                 {
                     if (Messages.ModbusConfig.NewModbusConfig)
-                        U_DevProxy.modbusCfg[ch].ParityOverride = (short)entry.modbus_parity;
+                        U_DevProxy.modbusCfg[ch].ParityOverride = (short)(entry.modbus_parity + 1);
                     else
                         U_DevProxy.modbusPortConfig.Parity = (int)entry.modbus_parity;
                 }

@@ -1,6 +1,5 @@
 using WelvoRix.Commands;
 using WelvoRix.Misc;
-using WelvoRix.Services;
 using WelvoRix.Messages;
 
 namespace WelvoRix.Controls;

@@ -100,10 +100,14 @@ namespace WelvoRix
                 if (readFromLast > 0)
                 {
                     var all = await LogSearch(0);
-                    if (all != null)
+                    lock (eventList)
                     {
-                        StartRange((uint)Math.Max(0, all.Value.count - readFromLast), (uint)all.Value.count);
-                        readFromLast = 0;
+                        // Not when the download was cancelled meanwhile.
+                        if (all != null && readFromLast > 0)
+                        {
+                            StartRange((uint)Math.Max(0, all.Value.count - readFromLast), (uint)all.Value.count);
+                            readFromLast = 0;
+                        }
                     }
                     return;
                 }

@@ -152,6 +152,8 @@ public partial class ChannelsPage : ContentPage
         {
             case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_Connected:
             case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_Disconnected:
+            case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_ChannelAdded:
+            case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_ChannelRemoved:
                 UpdateChannelsList();
                 gLayout.InvalidateArrange();
                 break;

@@ -2,9 +2,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 
-using WelvoRix.Resources;
-using WelvoRix.ViewModels;
-using WelvoRix.DataModels;
 
 namespace WelvoRix.Controls;
 
