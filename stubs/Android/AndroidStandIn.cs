@@ -21,20 +21,6 @@ namespace Android.Telephony
     }
 }
 
-namespace Android.Bluetooth
-{
-    public class BluetoothAdapter
-    {
-    }
-}
-
-namespace Android.Bluetooth.LE
-{
-    public class ScanSettings
-    {
-    }
-}
-
 namespace Java.Lang
 {
     public class Object

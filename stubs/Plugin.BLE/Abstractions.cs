@@ -4,14 +4,6 @@ using Plugin.BLE.Abstractions.Contracts;
 
 namespace Plugin.BLE.Abstractions
 {
-    public enum ScanMode
-    {
-        Passive,
-        LowPower,
-        Balanced,
-        LowLatency
-    }
-
     public enum ConnectionInterval
     {
         Normal,

@@ -4,6 +4,14 @@ using Plugin.BLE.Abstractions.EventArgs;
 
 namespace Plugin.BLE.Abstractions.Contracts
 {
+    public enum ScanMode
+    {
+        Passive,
+        LowPower,
+        Balanced,
+        LowLatency
+    }
+
     public interface IBluetoothLE
     {
         bool IsOn { get; }

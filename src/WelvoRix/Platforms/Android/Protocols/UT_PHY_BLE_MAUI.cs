@@ -18,8 +18,6 @@ using Java.Lang;
 using Exception = System.Exception;
 using Object = Java.Lang.Object;
 using Thread = System.Threading.Thread;
-using Android.Bluetooth;
-using Android.Bluetooth.LE;
 
 using DiagProtocol;
 
