@@ -155,7 +155,7 @@ public partial class ChannelsPage : ContentPage
             case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_ChannelAdded:
             case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_ChannelRemoved:
                 UpdateChannelsList();
-                gLayout.InvalidateArrange();
+                ((IView)gLayout).InvalidateArrange();
                 break;
             case U_DeviceProxy.UDeviceProxy_EventArgs.ProxyEventType.e_ChannelTypeChanged:
                 foreach(var item in channelFrameList)
