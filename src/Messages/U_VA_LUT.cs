@@ -24,7 +24,8 @@ namespace WelvoRix.Messages
             CFG_IDX_SDI12_3_SDI_ADDRESS = CFG_IDX_SDI12_2_SDI_ADDRESS + 10,
             CFG_IDX_SDI12_4_SDI_ADDRESS = CFG_IDX_SDI12_3_SDI_ADDRESS + 10,
             CFG_IDX_SDI12_5_SDI_ADDRESS = CFG_IDX_SDI12_4_SDI_ADDRESS + 10,
-            LUT_SIZE = CFG_IDX_SDI12_5_SDI_ADDRESS + 10
+            CFG_IDX_SDI12_6_SDI_ADDRESS = CFG_IDX_SDI12_5_SDI_ADDRESS + 10,
+            LUT_SIZE = CFG_IDX_SDI12_6_SDI_ADDRESS + 10
         }
 
         public override uint VA

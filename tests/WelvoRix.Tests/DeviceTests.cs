@@ -27,6 +27,11 @@ namespace WelvoRix.Tests
             Assert.Equal(9600, U_DeviceProxy.modbusPortConfig.BaudRate);
             Assert.Equal(1, U_DeviceProxy.SDI12Cfg[2].MeasurementCommand);
             Assert.True(UHostComms.ConnectedAndSynced());
+
+            // The logger restarts in its loader: the app follows it.
+            strong.Put(new U_DeviceVersionBlock().VA, new U_DeviceVersionBlock() { ApplicationName = "OBREREN_LOADER" });
+            await LoggerLink.Until(() => UHostComms.ConnectedToLoader());
+            Assert.False(UHostComms.ConnectedToApp());
         }
 
         [Fact]
@@ -123,7 +128,11 @@ namespace WelvoRix.Tests
         [Fact]
         public async Task Validation_BringsTheSdi12CommandIntoRange()
         {
-            var logger = await LoggerLink.Connect();
+            var logger = new LoggerStandIn();
+            logger.Lut[(int)LUT_Enum.CFG_IDX_SDI12_6_SDI_ADDRESS + 5] = 0x5000_F000;
+            logger.Put(new U_VA_LUT().VA, new U_VA_LUT() { lut = logger.Lut });
+            await LoggerLink.Connect(logger);
+            Assert.Equal(0x5000_F000u, U_DeviceProxy.SDI12Cfg[55].VA);
 
             U_DeviceProxy.SDI12Cfg[2].MeasurementCommand = 45;
             U_DeviceProxy.SDI12Cfg[3].MeasurementCommand = -3;

@@ -161,7 +161,7 @@ namespace WelvoRix
                     ++processCounter;
                     await U_Datalog.ReadFromLog();
                 }
-                Thread.Sleep(100);
+                await Task.Delay(100);
             }
         }
         /// <summary>
@@ -344,7 +344,7 @@ namespace WelvoRix
                             }
                             else
                             {
-                                System.Threading.Thread.Sleep(500);
+                                await Task.Delay(500);
                             }
                         }
                     }
@@ -411,6 +411,7 @@ namespace WelvoRix
                     }
                     else if (versionBlock.Type == U_DeviceVersionBlock.DEVICE_APP_TYPE.APP_LOADER)
                     {
+                        U_DeviceProxy.versionBlock = versionBlock;
                         connected = true;
                         loaderVersion = versionBlock;
                     }

@@ -220,9 +220,12 @@ namespace DiagProtocol
             {
                 BinarySerialiser bs = new BinarySerialiser();
                 var arr = (Array)theObj.GetType().GetProperty(propName).GetValue(theObj);
-                I_Serialable fsObj = (I_Serialable)arr.GetValue(0);
-                int objLen = bs.GetLength(fsObj);
-                sz = arr.Length * objLen;
+                if (arr.Length > 0)
+                {
+                    I_Serialable fsObj = (I_Serialable)arr.GetValue(0);
+                    int objLen = bs.GetLength(fsObj);
+                    sz = arr.Length * objLen;
+                }
             }
             return sz;
         }
@@ -516,6 +519,7 @@ namespace DiagProtocol
                         {
                             I_Serialable fsObj = (I_Serialable)arr.GetValue(idx);
                             bs.Deserialise(fsObj, xferArray, xferBufferIdx);
+                            valueChanged |= bs.valueChanged;
                             xferBufferIdx += bs.GetLength(fsObj);
                         }
                     }

@@ -517,7 +517,7 @@ namespace WelvoRix.Messages
 
                 else if (ch >= 50 && ch < 60)
                 {
-                    return U_DeviceMessageInfo.Get_VA_Address(U_VA_LUT.LUT_Enum.CFG_IDX_MODBUS_6_BUS_ADD + ch % 10 );
+                    return U_DeviceMessageInfo.Get_VA_Address(U_VA_LUT.LUT_Enum.CFG_IDX_SDI12_6_SDI_ADDRESS + ch % 10 );
                 }
 
                 else
