@@ -345,6 +345,7 @@ namespace ObrerenLogger
         private class Characteristic : ICharacteristic
         {
             private readonly Func<byte[], int>? onWrite;
+            private bool updating;
 
             public Characteristic(Func<byte[], int>? _onWrite)
             {
@@ -362,13 +363,23 @@ namespace ObrerenLogger
 
             public Task StartUpdatesAsync()
             {
+                updating = true;
+                return Task.CompletedTask;
+            }
+
+            public Task StopUpdatesAsync()
+            {
+                updating = false;
                 return Task.CompletedTask;
             }
 
             public void Notify(byte[] value)
             {
                 Value = value;
-                ValueUpdated?.Invoke(this, new CharacteristicUpdatedEventArgs() { Characteristic = this });
+                if (updating)
+                {
+                    ValueUpdated?.Invoke(this, new CharacteristicUpdatedEventArgs() { Characteristic = this });
+                }
             }
         }
 

@@ -36,6 +36,8 @@ namespace Plugin.BLE.Abstractions.Contracts
         Task StartScanningForDevicesAsync(ScanFilterOptions scanFilterOptions);
 
         Task ConnectToDeviceAsync(IDevice device);
+
+        Task DisconnectDeviceAsync(IDevice device);
     }
 
     public interface IDevice
@@ -66,5 +68,7 @@ namespace Plugin.BLE.Abstractions.Contracts
         Task<int> WriteAsync(byte[] data);
 
         Task StartUpdatesAsync();
+
+        Task StopUpdatesAsync();
     }
 }

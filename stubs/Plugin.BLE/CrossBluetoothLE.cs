@@ -88,5 +88,14 @@ namespace Plugin.BLE
             }
             return Task.CompletedTask;
         }
+
+        public Task DisconnectDeviceAsync(IDevice device)
+        {
+            lock (advertising)
+            {
+                connectedDevices.Remove(device);
+            }
+            return Task.CompletedTask;
+        }
     }
 }

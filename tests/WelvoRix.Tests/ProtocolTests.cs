@@ -1,5 +1,7 @@
 using DiagProtocol;
 using ObrerenLogger;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions.EventArgs;
 using WelvoRix.Messages;
 using Xunit;
 
@@ -48,6 +50,12 @@ namespace WelvoRix.Tests
             byte[] read = new byte[size];
             Assert.True(await protocol.ReadDataAsync(0, 0x4010_8000, size, read, 0));
             Assert.Equal(logger.Read(0x4010_8000, (int)size), read);
+
+            // Asked for more than has arrived, the link gives nothing and loses nothing.
+            byte[] frame = protocol.dll.Encode(protocol.service.ReadRequest(0x4010_8000, size));
+            Assert.True(await protocol.phy.SendAsync(frame, frame.Length));
+            Assert.False(await protocol.phy.RecvAsync(new byte[frame.Length + size + 64], frame.Length + (int)size + 64));
+            Assert.NotNull(await protocol.dll.ReceiveFrame(protocol.phy, 2000));
         }
 
         [Fact]
@@ -91,6 +99,22 @@ namespace WelvoRix.Tests
             Assert.False(protocol.IsOpen());
             Assert.False(await protocol.ReadDataAsync(1, VERSION_VA, 16, buffer, 0));
             Assert.False(new UT_Default().IsOpen());
+        }
+
+        [Fact]
+        public async Task Close_ReleasesTheLogger()
+        {
+            var (logger, protocol) = await Open();
+            bool lost = false;
+            EventHandler<DeviceErrorEventArgs> onLost = (sender, e) => lost |= e.Device == logger;
+            CrossBluetoothLE.Current.Adapter.DeviceConnectionLost += onLost;
+
+            protocol.Close();
+            logger.SwitchOff();
+            CrossBluetoothLE.Current.Adapter.DeviceConnectionLost -= onLost;
+
+            Assert.False(protocol.IsOpen());
+            Assert.False(lost);
         }
     }
 }

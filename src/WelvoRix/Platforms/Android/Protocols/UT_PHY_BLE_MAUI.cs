@@ -126,6 +126,16 @@ namespace DiagProtocol
         public void Close()
         {
             BLE_Open = false;
+            if (appRxDeviceTx != null)
+            {
+                appRxDeviceTx.ValueUpdated -= AppRxDeviceTxCharacteristicOnValueUpdated;
+                _ = appRxDeviceTx.StopUpdatesAsync();
+            }
+            if (connectedDevice != null)
+            {
+                _ = adapter.DisconnectDeviceAsync(connectedDevice);
+            }
+            ConnectionClosed();
         }
 
 
@@ -199,6 +209,14 @@ namespace DiagProtocol
         /// <returns></returns>
         public async Task<bool> RecvAsync(byte[] rxBuffer, int length)
         {
+            // until the desired amount has arrived take none of it, so that a partial reply stays queued
+            await rxStreamSemaphore.WaitAsync();
+            bool rxQShort = rxStream.Count < length;
+            rxStreamSemaphore.Release();
+            if (rxQShort)
+            {
+                return (false);
+            }
             for (int i = 0; i < length; i++)
             {
                 // pull in whats available
@@ -277,7 +295,7 @@ namespace DiagProtocol
             adapter.ScanTimeout = 1000;
 
             devices.Clear();
-            ConnectionClosed();           // is device connected ? - try to close it.
+            Close();           // is device connected ? - try to close it.
             // Could be that device disconnected...
 
             ScanFilterOptions f = new ScanFilterOptions();
@@ -320,6 +338,7 @@ namespace DiagProtocol
             }
             catch (Exception exc)
             {
+                Close();        // the device may be connected with no usable service: release it
             }
         }
         private bool BLE_Open = false;
