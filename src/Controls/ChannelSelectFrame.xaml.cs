@@ -68,7 +68,7 @@ public partial class ChannelSelectFrame : ContentView
         {
             while (true)
             {
-                Thread.Sleep(250);
+                await Task.Delay(250);
                 (bool isCompleted, int progress) = await SampleCommand.TakeSampleProcess();
 
                 if (isCompleted)

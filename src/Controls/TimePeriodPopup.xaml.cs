@@ -78,13 +78,19 @@ public partial class TimePeriodPopup : CommunityToolkit.Maui.Views.Popup
         return 3600;
     }
 
+    // The period passed in, kept when no standard interval matches it
+    uint given_interval;
+
     public uint Interval_Secs { 
         get 
         {
+            if (valuePicker.SelectedIndex < 0)
+                return given_interval;
             return ToInterval(standard_interval[valuePicker.SelectedIndex]);
         }
         set
         {
+            given_interval = value;
             // Match passed value to a value in the popup 
             int idx = 0;
             foreach(var val in standard_interval) {

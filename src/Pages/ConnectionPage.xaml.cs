@@ -6,6 +6,7 @@ public partial class ConnectionPage : ContentPage
 {
     IDispatcherTimer? timer;
     int connectionState;
+    bool commsStarted;
 
     public ConnectionPage()
     {
@@ -35,6 +36,10 @@ public partial class ConnectionPage : ContentPage
                 if (!UHostComms.BLE_Is_On()) await UHostComms.TurnOnBle();
             }
         }
+
+        // Loaded again when the page is shown again: the handler and the comms loop are already there
+        if (commsStarted) return;
+        commsStarted = true;
 
         UHostComms.CommsEventHandler += UHostComms_CommsEventHandler;
 

@@ -66,7 +66,7 @@ public partial class ChannelsPage : ContentPage
                 grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
                 ChannelSelectFrame frame = new ChannelSelectFrame(i, this);
                 channelFrameList.Add(frame);
-                grid.Add(frame, 0, i);
+                grid.Add(frame, 0, channelFrameList.Count - 1);
             }
         }
 
@@ -94,7 +94,7 @@ public partial class ChannelsPage : ContentPage
                     CornerRadius = 10
                 };
                 addButton.Clicked += AddButton_Clicked;
-                grid.Add(addButton, 0, U_DeviceProxy.stationInfo.MeasurementChCnt);
+                grid.Add(addButton, 0, channelFrameList.Count);
 
             }
         }

@@ -98,9 +98,9 @@ public partial class DeviceInfoPage : ContentPage
                 + "," + U_DeviceProxy.modem_ID.ICCID_Formatted 
                 + "," + $"{battV}" 
                 + "," + hardwareVersionString.PropertyString 
-                + ",\"" + faultBinding.PropertyString + "\"" 
-                + ",\"" + StationID_LB.Text + "\"" 
-                + ",\"" + FieldNotes_ED.Text.ReplaceLineEndings().Replace(Environment.NewLine, @"\").Replace(',',' ') + "\"" 
+                + ",\"" + faultBinding.PropertyString.Replace("\"", "\"\"") + "\"" 
+                + ",\"" + StationID_LB.Text.Replace("\"", "\"\"") + "\"" 
+                + ",\"" + FieldNotes_ED.Text.ReplaceLineEndings().Replace(Environment.NewLine, @"\").Replace(',',' ').Replace("\"", "\"\"") + "\"" 
             );
         }
         

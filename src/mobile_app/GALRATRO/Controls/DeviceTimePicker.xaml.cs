@@ -53,6 +53,13 @@ public partial class DeviceTimePicker : ContentView
 
         for (int i = 0; i < 60; i++)
             Second_PK.Items.Add($"{i:D2}");
+
+        // Show the initial time 00:00:00, which OnDeviceTimeChanged is not called for
+        localChange = true;
+        Hour_PK.SelectedIndex = 0;
+        Minute_PK.SelectedIndex = 0;
+        Second_PK.SelectedIndex = 0;
+        localChange = false;
     }
 
 
