@@ -179,7 +179,7 @@ namespace WelvoRix
             }
             for (int i = 0; i < LOG_SEARCH_READS; i++)
             {
-                if (await UHostComms.ReadMessage(cmd) && cmd.Cmd == 0)
+                if (await UHostComms.ReadMessage(cmd) && cmd.Cmd == StationCmd.CmdEnum.CMD_NONE)
                 {
                     return cmd.Res == 0 ? ((uint)cmd.Data[1], cmd.Data[2]) : null;
                 }

@@ -18,7 +18,7 @@ namespace WelvoRix.Commands
             {
                 takeSampleCh = ch;
                 takeSampleCmd = new StationCmd();
-                takeSampleCmd.Cmd = 1;
+                takeSampleCmd.Cmd = StationCmd.CmdEnum.CMD_SAMPLE;
                 takeSampleCmd.Res = 1;
                 takeSampleCmd.Data[0] = ch;
                 takeSampleCmd.Data[1] = -1;
@@ -67,7 +67,7 @@ namespace WelvoRix.Commands
             {
                 if (await UHostComms.ReadMessage(takeSampleCmd,false))
                 {
-                    if (takeSampleCmd.Cmd != 0)
+                    if (takeSampleCmd.Cmd != StationCmd.CmdEnum.CMD_NONE)
                     {
                         progress_pc = takeSampleCmd.Data[4];
                         if (U_DeviceProxy.channelCfg[takeSampleCh].WarmupPeriod == 0)
@@ -95,7 +95,7 @@ namespace WelvoRix.Commands
         public static int TakeSampleGetResult(ref float sample)
         {
             int error = U_ErrorCode.ERR_NO_ERROR;
-            if (takeSampleCmd.Cmd == 0)
+            if (takeSampleCmd.Cmd == StationCmd.CmdEnum.CMD_NONE)
             {
                 if (takeSampleCmd.Res == 0)
                 {

@@ -66,7 +66,7 @@ namespace WelvoRix.Controls
                 if (entry.modbus_baud != U_DevProxy.modbusPortConfig.BaudRate)
                 {
                     if (Messages.ModbusConfig.NewModbusConfig)
-                        U_DevProxy.modbusCfg[ch].BaudRateOverride = (short)(entry.modbus_baud / 100);
+                        U_DevProxy.modbusCfg[ch].BaudRateOverride = (short)(entry.modbus_baud / Messages.ModbusConfig.BAUDRATE_SCALING_FACTOR);
                     else
                         U_DevProxy.modbusPortConfig.BaudRate = (int)entry.modbus_baud;
                 }

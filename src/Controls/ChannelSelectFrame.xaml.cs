@@ -64,7 +64,7 @@ public partial class ChannelSelectFrame : ContentView
 
         int status = await SampleCommand.TakeSampleStart(ch);
         float sampleValue = 0f;
-        if (status == 0)
+        if (status == U_ErrorCode.ERR_NO_ERROR)
         {
             while (true)
             {
@@ -81,7 +81,7 @@ public partial class ChannelSelectFrame : ContentView
             }
         }
 
-        if (status == 0)
+        if (status == U_ErrorCode.ERR_NO_ERROR)
         {
             ChannelValue_LB.Text = sampleValue.ToString("F3");
         }
@@ -108,7 +108,7 @@ public partial class ChannelSelectFrame : ContentView
 
     private async void ConfigButton_Clicked(object sender, TappedEventArgs e)
     {
-        if(U_DeviceProxy.stationInfo.Model == 0 || U_DeviceProxy.stationInfo.Model == 8)
+        if(U_DeviceProxy.stationInfo.Model == U_StationInfo.MODEL_SWITCH || U_DeviceProxy.stationInfo.Model == U_StationInfo.MODEL_EMT)
         {
             await Shell.Current.GoToAsync($"ChannelConfigPage?ChannelID={ch}");
         }

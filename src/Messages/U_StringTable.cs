@@ -9,15 +9,15 @@ namespace WelvoRix.Messages
     {
         private static Dictionary<int, string> ModelStrMap = new Dictionary<int, string>
         {
-            {0, "OBREREN Switch" },
-            {1, "OBREREN Mark I VWT" },
-            {2, "OBREREN MAGFLOW" },
-            {3, "OBREREN SVWT" },
-            {4, "OBREREN TMT" },
-            {5, "OBREREN DVWT" },
-            {6, "OBREREN QVWT" },
-            {7, "OBREREN OVWT" },
-            {8, "OBREREN EMT" },
+            {U_StationInfo.MODEL_SWITCH, "OBREREN Switch" },
+            {U_StationInfo.MODEL_VWT_QUAD_CH, "OBREREN Mark I VWT" },
+            {U_StationInfo.MODEL_MAGFLOWMETER, "OBREREN MAGFLOW" },
+            {U_StationInfo.MODEL_VWT_SINGLE_CH, "OBREREN SVWT" },
+            {U_StationInfo.MODEL_TILT_METER, "OBREREN TMT" },
+            {U_StationInfo.MODEL_VWT_DUAL_LOCAL_CH, "OBREREN DVWT" },
+            {U_StationInfo.MODEL_VWT_QUAD_LOCAL_CH, "OBREREN QVWT" },
+            {U_StationInfo.MODEL_VWT_OCTA_LOCAL_CH, "OBREREN OVWT" },
+            {U_StationInfo.MODEL_EMT, "OBREREN EMT" },
         };
 
         public static Dictionary<string, int> hardwareVersionMap = new Dictionary<string, int>
@@ -106,28 +106,28 @@ namespace WelvoRix.Messages
 
         public static Dictionary<int, string> ModbusValueTypeStr = new Dictionary<int, string>
         {
-            {0, "16 Bit (INT16)" },
-            {1, "32 Bit (INT32)" },
-            {2, "16 Bit (INT16)" },
-            {3, "Float  (Single)" },
-            {4, "Lower 16 Bits" },
-            {5, "Upper 16 Bits" }
+            {ModbusConfig.RegTypeEnum.REG_TYPE_16_BIT_SIGNED, "16 Bit (INT16)" },
+            {ModbusConfig.RegTypeEnum.REG_TYPE_32_BIT_SIGNED, "32 Bit (INT32)" },
+            {ModbusConfig.RegTypeEnum.REG_TYPE_RESERVED, "16 Bit (INT16)" },
+            {ModbusConfig.RegTypeEnum.REG_TYPE_FLOAT, "Float  (Single)" },
+            {ModbusConfig.RegTypeEnum.REG_TYPE_LSW, "Lower 16 Bits" },
+            {ModbusConfig.RegTypeEnum.REG_TYPE_MSW, "Upper 16 Bits" }
         };
         public static List<string> ModbusValueTypeList = ModbusValueTypeStr.Values.ToList();
 
         public static Dictionary<int, string> ModbusValueEncodingStr = new Dictionary<int, string>
         {
-            {0, "Big" },
-            {1, "Little w/ Byte Swapped" },
-            {2, "Little" },
-            {3, "Big w/ Byte Swapped" },
+            {ModbusConfig.RegEndianEncodingEnum.ENC_BIG, "Big" },
+            {ModbusConfig.RegEndianEncodingEnum.ENC_LITTLE_BYTE_SWAPPED, "Little w/ Byte Swapped" },
+            {ModbusConfig.RegEndianEncodingEnum.ENC_LITTLE, "Little" },
+            {ModbusConfig.RegEndianEncodingEnum.ENC_BIG_BYTE_SWAPPED, "Big w/ Byte Swapped" },
         };
         public static List<string> ModbusValueValueEncodingList = ModbusValueEncodingStr.Values.ToList();
 
         public static Dictionary<int, string> ModbusValueEncodingStrOld = new Dictionary<int, string>
         {
-            {0, "Big" },
-            {1, "Little w/ Byte Swapped" },
+            {ModbusConfig.RegEndianEncodingEnum.ENC_BIG, "Big" },
+            {ModbusConfig.RegEndianEncodingEnum.ENC_LITTLE_BYTE_SWAPPED, "Little w/ Byte Swapped" },
         };
         public static List<string> ModbusValueValueEncodingOldList = ModbusValueEncodingStrOld.Values.ToList();
 
@@ -316,38 +316,38 @@ namespace WelvoRix.Messages
 
             private static Dictionary<int, string> ErrorCodeToStr = new Dictionary<int, string>
             {
-                { -2, "No Connection"},
-                { -1, "Timeout"},
-                { 0, "No Error"},
-                { 2, "Sampling Could Not Start"},
-                { 3, "Invalid Hardware"},
-                { 1300, "Unknown Modbus Error"},
-                { 1301, "Bad Response Length"},
-                { 1302, "Bad Response"},
-                { 1303, "Checksum Fail"},
-                { 1304, "Line Noise"},
-                { 1305, "Line Noise"},
-                { 1306, "TX Timeout"},
-                { 1307, "RX Timeout"},
-                { 1308, "Modbus Not Supported"},
-                { 1309, "Bad TX Length"},
-                { 1310, "Port Locked"},
-                { 1400, "Too Much Requests"},
-                { 1401, "Start Failure"},
-                { 1402, "VWT Config Failure"},
-                { 1500, "RST RX Timeout"},
-                { 1501, "RST RX Invalid"},
-                { 1502, "RST Index Invalid"},
-                { 1600, "Accel Not Present"},
-                { 1700, "Baro Not Present"},
-                { 1800, "Start Failure"},
+                { U_ErrorCode.ERR_NO_CONNECTION, "No Connection"},
+                { U_ErrorCode.ERR_SAMPLE_TIMEOUT, "Timeout"},
+                { U_ErrorCode.ERR_NO_ERROR, "No Error"},
+                { U_ErrorCode.ERR_SAMPLE_START, "Sampling Could Not Start"},
+                { U_ErrorCode.ERR_HARDWARE_AUTH_FAIL, "Invalid Hardware"},
+                { U_ErrorCode.ERR_MODBUS_UNKNOWN_ERROR, "Unknown Modbus Error"},
+                { U_ErrorCode.ERR_MODBUS_BAD_RESP_LEN, "Bad Response Length"},
+                { U_ErrorCode.ERR_MODBUS_BAD_RESP, "Bad Response"},
+                { U_ErrorCode.ERR_MODBUS_CHKSUM, "Checksum Fail"},
+                { U_ErrorCode.ERR_MODBUS_IDLE_LINE_NOISE, "Line Noise"},
+                { U_ErrorCode.ERR_MODBUS_RX_LINE_NOISE, "Line Noise"},
+                { U_ErrorCode.ERR_MODBUS_TX_TIMEOUT, "TX Timeout"},
+                { U_ErrorCode.ERR_MODBUS_RX_TIMEOUT, "RX Timeout"},
+                { U_ErrorCode.ERR_MODBUS_NOT_SUPPORTED, "Modbus Not Supported"},
+                { U_ErrorCode.ERR_MODBUS_BAD_TX_LENGTH, "Bad TX Length"},
+                { U_ErrorCode.ERR_MODBUS_PORT_LOCKED, "Port Locked"},
+                { U_ErrorCode.ERR_SDI12_TOO_MANY_REQ, "Too Much Requests"},
+                { U_ErrorCode.ERR_SDI12_START_FAIL, "Start Failure"},
+                { U_ErrorCode.ERR_SDI12_VWT_CFG_FAIL, "VWT Config Failure"},
+                { U_ErrorCode.ERR_RST_RX_TIMEOUT, "RST RX Timeout"},
+                { U_ErrorCode.ERR_RST_RX_INVALID, "RST RX Invalid"},
+                { U_ErrorCode.ERR_RST_IDX_INVALID, "RST Index Invalid"},
+                { U_ErrorCode.ERR_ACCEL_NOT_PRESENT, "Accel Not Present"},
+                { U_ErrorCode.ERR_BARO_NOT_PRESENT, "Baro Not Present"},
+                { U_ErrorCode.ERR_VWS_START_FAIL, "Start Failure"},
             };
 
             public static string GetErrorStr(int code)
             {
-                if (code >= 1000 && code <= 1255)
+                if (code >= U_ErrorCode.ERR_MODBUS_EXCEPTION_START && code <= U_ErrorCode.ERR_MODBUS_EXCEPTION_END)
                 {
-                    var err = code - 1000;
+                    var err = code - U_ErrorCode.ERR_MODBUS_EXCEPTION_START;
                     if (err >= 0 && err < STD_MODBUS_ERR_CODE.Length)
                     {
                         return $"Modbus Exception: {STD_MODBUS_ERR_CODE[err]} (0x{err:X2})";
@@ -376,165 +376,165 @@ namespace WelvoRix.Messages
 
             retStr = "";
             mask = status;
-            if ((mask & (1 << 0)) != 0)
+            if ((mask & U_FaultStatus.FLT_RTC_INIT) != 0)
             {
                 retStr += "No RTC";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 0);
+                mask &= ~U_FaultStatus.FLT_RTC_INIT;
             }
 
-            if ((mask & (1 << 1)) != 0)
+            if ((mask & U_FaultStatus.FLT_RTC) != 0)
             {
                 retStr += "XTAL failure";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 1);
+                mask &= ~U_FaultStatus.FLT_RTC;
             }
 
-            if ((mask & (1 << 2)) != 0)
+            if ((mask & U_FaultStatus.FLT_IRIDIUM_INIT) != 0)
             {
                 retStr += "Modem failure";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 2);
+                mask &= ~U_FaultStatus.FLT_IRIDIUM_INIT;
             }
 
-            if ((mask & 0x18) != 0)
+            if ((mask & (U_FaultStatus.FLT_UNITTEST_FAIL | U_FaultStatus.FLT_SOFTWARE_VERSION)) != 0)
             {
                 retStr += "Software failure";
                 retStr += "|";
-                mask &= ~(UInt32)(0x18);
+                mask &= ~(U_FaultStatus.FLT_UNITTEST_FAIL | U_FaultStatus.FLT_SOFTWARE_VERSION);
             }
 
-            if ((mask & (1 << 5)) != 0)
+            if ((mask & U_FaultStatus.FLT_BATTERY_CONFLICT) != 0)
             {
                 retStr += "Battery Conflict";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 5);
+                mask &= ~U_FaultStatus.FLT_BATTERY_CONFLICT;
             }
 
-            if ((mask & (1 << 6)) != 0)
+            if ((mask & U_FaultStatus.FLT_CHARGER_FLT) != 0)
             {
                 retStr += "Charger Fault";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 6);
+                mask &= ~U_FaultStatus.FLT_CHARGER_FLT;
             }
 
-            if ((mask & (1 << 7)) != 0)
+            if ((mask & U_FaultStatus.FLT_FLASH_INIT) != 0)
             {
                 retStr += "Flash Fault";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 7);
+                mask &= ~U_FaultStatus.FLT_FLASH_INIT;
             }
 
-            if ((mask & (1 << 8)) != 0)
+            if ((mask & U_FaultStatus.FLT_FLASH_PROTECTION) != 0)
             {
                 retStr += "Flash Protection";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 8);
+                mask &= ~U_FaultStatus.FLT_FLASH_PROTECTION;
             }
 
-            if ((mask & (1 << 9)) != 0)
+            if ((mask & U_FaultStatus.FLT_HARDWARE_VER) != 0)
             {
                 retStr += "Hardware Ver";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 9);
+                mask &= ~U_FaultStatus.FLT_HARDWARE_VER;
             }
 
-            if ((mask & (1 << 10)) != 0)
+            if ((mask & U_FaultStatus.FLT_BLE_CFG) != 0)
             {
                 retStr += "BLE Config";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 10);
+                mask &= ~U_FaultStatus.FLT_BLE_CFG;
             }
 
-            if ((mask & (1 << 11)) != 0)
+            if ((mask & U_FaultStatus.FLT_LOG_INIT) != 0)
             {
                 retStr += "Log Init";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 11);
+                mask &= ~U_FaultStatus.FLT_LOG_INIT;
             }
 
-            if ((mask & (1 << 12)) != 0)
+            if ((mask & U_FaultStatus.FLT_BAROMETER_INIT) != 0)
             {
                 retStr += "Barometer Init";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 12);
+                mask &= ~U_FaultStatus.FLT_BAROMETER_INIT;
             }
 
-            if ((mask & (1 << 13)) != 0)
+            if ((mask & U_FaultStatus.FLT_EEPROM_INIT) != 0)
             {
                 retStr += "EEPROM Init";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 13);
+                mask &= ~U_FaultStatus.FLT_EEPROM_INIT;
             }
 
-            if ((mask & (1 << 14)) != 0)
+            if ((mask & U_FaultStatus.FLT_KX132) != 0)
             {
                 retStr += "Accel Init";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 14);
+                mask &= ~U_FaultStatus.FLT_KX132;
             }
 
-            if ((mask & (1 << 15)) != 0)
+            if ((mask & U_FaultStatus.FLT_RS485) != 0)
             {
                 retStr += "RS485 Init";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 15);
+                mask &= ~U_FaultStatus.FLT_RS485;
             }
 
-            if ((mask & (1 << 16)) != 0)
+            if ((mask & U_FaultStatus.FLT_PRODUCTION) != 0)
             {
                 retStr += "Production Fault";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 16);
+                mask &= ~U_FaultStatus.FLT_PRODUCTION;
             }
 
-            if ((mask & (1 << 17)) != 0)
+            if ((mask & U_FaultStatus.FLT_HARDWARE_VER_NOT_SET) != 0)
             {
                 retStr += "HW Ver Not Set";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 17);
+                mask &= ~U_FaultStatus.FLT_HARDWARE_VER_NOT_SET;
             }
 
-            if ((mask & (1 << 18)) != 0)
+            if ((mask & U_FaultStatus.FLT_TAMPER) != 0)
             {
                 retStr += "Tamper";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 18);
+                mask &= ~U_FaultStatus.FLT_TAMPER;
             }
 
-            if ((mask & (1 << 19)) != 0)
+            if ((mask & U_FaultStatus.FLT_HARDWARE_AUTH) != 0)
             {
                 retStr += "Hardware Auth";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 19);
+                mask &= ~U_FaultStatus.FLT_HARDWARE_AUTH;
             }
 
-            if ((mask & (1 << 20)) != 0)
+            if ((mask & U_FaultStatus.FLT_TELEMETRY_FAILURE) != 0)
             {
                 retStr += "Telemetry Failure";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 20);
+                mask &= ~U_FaultStatus.FLT_TELEMETRY_FAILURE;
             }
 
-            if ((mask & (1 << 21)) != 0)
+            if ((mask & U_FaultStatus.FLT_BAD_CFG) != 0)
             {
                 retStr += "Bad Config";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 21);
+                mask &= ~U_FaultStatus.FLT_BAD_CFG;
             }
 
-            if ((mask & (1 << 22)) != 0)
+            if ((mask & U_FaultStatus.FLT_OVERRIDE_ACTIVE) != 0)
             {
                 retStr += "Overridden";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 22);
+                mask &= ~U_FaultStatus.FLT_OVERRIDE_ACTIVE;
             }
 
-            if ((mask & (1 << 23)) != 0)
+            if ((mask & U_FaultStatus.FLT_SIM_FAIL) != 0)
             {
                 retStr += "SIM Fail";
                 retStr += "|";
-                mask &= ~(UInt32)(1 << 23);
+                mask &= ~U_FaultStatus.FLT_SIM_FAIL;
             }
 
             if (mask != 0)

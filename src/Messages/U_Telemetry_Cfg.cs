@@ -16,7 +16,7 @@ namespace WelvoRix.Messages
         public U_Telemetry_Cfg()
             : base(U_VA_LUT.LUT_Enum.IDX_SYS_CFG_TELEMETRY, false)
         {
-            this.IncomingCheckDutyCycle = 1;
+            this.IncomingCheckDutyCycle = INCOMING_CHECK_DC_DEFAULT;
         }
 
         [SerialisationField(0)]

@@ -1,3 +1,4 @@
+using WelvoRix.Messages;
 using WelvoRix.Misc;
 using WelvoRix.UI_Bindings;
 using MauiIcons.Core;
@@ -33,7 +34,7 @@ public partial class ChannelConfigPage : ContentPage
 		Title_LB.Text = $"Channel {channelID + 1}";
 		Channel_Label_LB.Text = $"{channelID + 1}. {WelvoRix.U_DeviceProxy.channelCfg[channelID].Label}";
 		Channel_Type_LB.Text = $"({new ChannelType_Mapping.Channel_VTypeMapDefnItem(WelvoRix.U_DeviceProxy.channelCfg[channelID], WelvoRix.U_DeviceProxy.SDI12Cfg[channelID])})";
-		ChannelQuickSetup_FRM.IsVisible = U_DeviceProxy.stationInfo.Model == 0 || U_DeviceProxy.stationInfo.Model == 8;
+		ChannelQuickSetup_FRM.IsVisible = U_DeviceProxy.stationInfo.Model == U_StationInfo.MODEL_SWITCH || U_DeviceProxy.stationInfo.Model == U_StationInfo.MODEL_EMT;
 	}
 
 	async void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)

@@ -45,7 +45,7 @@ public partial class DeviceInfoPage : ContentPage
                 if (!UHostComms.ConnectedToApp())
                 { return false; } 
                 
-                return (U_DeviceProxy.modem_ID.Type == 2);
+                return (U_DeviceProxy.modem_ID.Type == U_Modem_ID.MODEM_CELLULAR);
             }
         }
     }
@@ -125,7 +125,7 @@ public partial class DeviceInfoPage : ContentPage
         if (await DisplayAlert("", "Are you sure you want to place device into shipping mode?", "Yes", "No"))
         {
             // Reset to factory defaults and place in Shipping Mode
-            await U_DeviceProxy.ExecuteCommand(8, 0, 0, 0, 0, 3);
+            await U_DeviceProxy.ExecuteCommand(StationCmd.CmdEnum.CMD_ENTER_SHIPPING_MODE, 0, 0, 0, 0, 3);
         }
     }
 }

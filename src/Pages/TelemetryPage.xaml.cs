@@ -1,3 +1,4 @@
+using WelvoRix.Messages;
 using WelvoRix.UI_Bindings;
 
 
@@ -74,17 +75,17 @@ public partial class TelemetryPage : ContentPage
 
                 switch (U_DeviceProxy.modem_ID.Type)
                 {
-                    case 0:
+                    case U_Modem_ID.MODEM_NONE:
                         modemTypeText = "No modem installed";
                         modemTypeColor = Colors.Red;
                         break;
 
-                    case 2:
+                    case U_Modem_ID.MODEM_CELLULAR:
                         modemTypeText = "LTE Modem installed";
                         modemTypeColor = Colors.LightGreen;
                         break;
 
-                    case 1:
+                    case U_Modem_ID.MODEM_IRIDIUM:
                         modemTypeText = "Iridium Modem installed";
                         modemTypeColor = Colors.LightGreen;
                         break;
@@ -98,7 +99,7 @@ public partial class TelemetryPage : ContentPage
                 switch (U_DeviceProxy.modemStatus.ModemStatus)
                 {
                     default:
-                    case 0:
+                    case U_ModemStatus.MODEM_STATUS_POWERED_DOWN:
                         if (forceScrollState == 2)
                         {
                             forceScrollState = 3;
@@ -106,9 +107,9 @@ public partial class TelemetryPage : ContentPage
                         modemStatusText = "Modem Powered Down";
                         break;
 
-                    case 1:   modemStatusText = "Modem Powered Down"; break;
+                    case U_ModemStatus.MODEM_STATUS_POWERING_UP:   modemStatusText = "Modem Powered Down"; break;
 
-                    case 2:   
+                    case U_ModemStatus.MODEM_STATUS_POWERED_UP:   
                         if (forceScrollState == 1)
                         {
                             forceScrollState = 2;
@@ -116,9 +117,9 @@ public partial class TelemetryPage : ContentPage
                         modemStatusText = "Modem Powered Up"; 
                         break;  
 
-                    case 3: modemStatusText = "Modem Connected To Network"; break;
-                    case 4:  modemStatusText = "Modem Transmitting"; break;
-                    case 5:   modemStatusText = "Modem Receiving"; break;
+                    case U_ModemStatus.MODEM_STATUS_NETWORK_CONNECTED: modemStatusText = "Modem Connected To Network"; break;
+                    case U_ModemStatus.MODEM_STATUS_TX_ING:  modemStatusText = "Modem Transmitting"; break;
+                    case U_ModemStatus.MODEM_STATUS_RX_ING:   modemStatusText = "Modem Receiving"; break;
                 }
 
                 if (sessionStartTime != DateTime.MinValue && (DateTime.Now - sessionStartTime).TotalSeconds  <= 5.0) //No longer than 5 seconds to allow whenever to digest the output from UHost to infer that we are transmitting
@@ -129,7 +130,7 @@ public partial class TelemetryPage : ContentPage
                  forceButtonEnabled = false;
                     
                 }
-                else if (U_DeviceProxy.modemStatus.ModemStatus >= 0 && U_DeviceProxy.modemStatus.ModemStatus <= 1)
+                else if (U_DeviceProxy.modemStatus.ModemStatus >= U_ModemStatus.MODEM_STATUS_POWERED_DOWN && U_DeviceProxy.modemStatus.ModemStatus <= U_ModemStatus.MODEM_STATUS_POWERING_UP)
                 {
                    forceButtonText = $"Force Transmission";
                    forceButtonEnabled = true;
@@ -151,35 +152,35 @@ public partial class TelemetryPage : ContentPage
 
                 switch (U_DeviceProxy.modemStatus.LastTelemResult)
                 {
-                    case -1: 
+                    case U_ModemStatus.MODEM_TELEMETRY_NO_RES: 
                     default:
-                    case 0:
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_RUNNING:
                         modemResultText_1 = "";
                         modemResultText_2 = "";
                         break;
 
-                    case 4:
-                    case 5:
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_TX_FAIL_RX_OK:
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_TX_FAIL_RX_FAIL:
                         modemResultText_1 = "Transmit Failed.";
                         modemResultText_2 = "";
                         break;
 
-                    case 1: 
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_CONNECTION_FAILURE: 
                         modemResultText_1 = "Connection Failed.";
                         modemResultText_2 = "";
                         break;
 
-                    case 3: 
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_TX_OK_RX_FAIL: 
                         modemResultText_1 = $"{U_DeviceProxy.modemStatus.BytesTx} bytes transmitted.";
                         modemResultText_2 = "Receive Failed."; 
                         break;
 
-                    case 2:  
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_TX_OK_RX_OK:  
                         modemResultText_1 = $"{U_DeviceProxy.modemStatus.BytesTx} bytes transmitted.";
                         modemResultText_2 = $"{U_DeviceProxy.modemStatus.BytesRx} bytes received." ;
                         break;
 
-                    case 6: 
+                    case U_ModemStatus.MODEM_TELEMETRY_RES_UNKNOWN: 
                         modemResultText_1 = "Unknown Error Occurred."; 
                         break;
                 }
@@ -213,7 +214,7 @@ public partial class TelemetryPage : ContentPage
     {
         if (UHostComms.ConnectedAndSynced())
         {
-           await U_DeviceProxy.ExecuteCommand(2, 0, 0, 0, 0, 3);
+           await U_DeviceProxy.ExecuteCommand(StationCmd.CmdEnum.CMD_FORCE_TX, 0, 0, 0, 0, 3);
            lastReportedSessionTime = 0;
            estimatedSessionTime = 0;
            forceScrollState = 1;

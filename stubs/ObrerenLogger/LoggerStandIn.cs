@@ -150,7 +150,7 @@ namespace ObrerenLogger
                     }
                     else
                     {
-                        cmd.Cmd = 0;
+                        cmd.Cmd = StationCmd.CmdEnum.CMD_NONE;
                         cmd.Res = 1;
                         cmd.Data[3] = U_ErrorCode.ERR_SAMPLE_START;
                     }
@@ -159,11 +159,11 @@ namespace ObrerenLogger
                     int idx = logTimes.FindIndex(t => t >= (uint)cmd.Data[0]);
                     cmd.Data[1] = idx < 0 ? logTimes.Count : idx;
                     cmd.Data[2] = logTimes.Count;
-                    cmd.Cmd = 0;
+                    cmd.Cmd = StationCmd.CmdEnum.CMD_NONE;
                     cmd.Res = 0;
                     break;
                 default:
-                    cmd.Cmd = 0;
+                    cmd.Cmd = StationCmd.CmdEnum.CMD_NONE;
                     cmd.Res = 0;
                     break;
             }
@@ -184,7 +184,7 @@ namespace ObrerenLogger
             if (elapsed >= SAMPLE_TIME_MS)
             {
                 sampling = false;
-                cmd.Cmd = 0;
+                cmd.Cmd = StationCmd.CmdEnum.CMD_NONE;
                 cmd.Res = 0;
                 cmd.Data[1] = SensorReadings[cmd.Data[0]];
                 cmd.Data[2] = 0;
