@@ -532,10 +532,9 @@ namespace WelvoRix
             if (ignoreConnectionState || ConnectedToDevice())
             {
                 byte[] buffer1 = msg.AllocReadBuffer();
-                uint VA_Addr_Data = msg.VA;
                 if (msg.VA != 0)
                 {
-                    if (await ReadData(VA_Addr_Data, buffer1, (uint)buffer1.Length))
+                    if (await ReadData(msg.VA, buffer1, (uint)buffer1.Length))
                     {
                         msg.ProcessReadBuffer(buffer1, 0);
                         res = true;
@@ -574,8 +573,7 @@ namespace WelvoRix
             do
             {
                 uint readSize = Math.Min(maxReadSize, remaining );
-                var respObj = await protocol.ReadDataAsync(0, VA_Addr + (uint)offset, readSize, rxBuffer, offset);
-                if ((bool)respObj == false)
+                if (!await protocol.ReadDataAsync(0, VA_Addr + (uint)offset, readSize, rxBuffer, offset))
                 {
                     break;
                 }
@@ -601,8 +599,7 @@ namespace WelvoRix
                 do
                 {
                     uint writeSize = Math.Min(128 , remaining);
-                    var respObj = await protocol.WriteDataAsync(1, VA_Addr + (uint)offset, writeSize, txBuffer, offset);
-                    if ((bool)respObj == false)
+                    if (!await protocol.WriteDataAsync(1, VA_Addr + (uint)offset, writeSize, txBuffer, offset))
                     {
                         break;
                     }

@@ -108,7 +108,7 @@ namespace WelvoRix.Commands
                         {
                             scale *= 10;
                         }
-                        sample = ((float)takeSampleCmd.Data[1]) / ((float)scale);
+                        sample = (float)takeSampleCmd.Data[1] / scale;
                     }
                     else
                     {

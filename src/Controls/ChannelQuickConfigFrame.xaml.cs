@@ -61,14 +61,14 @@ namespace WelvoRix.Controls
                 U_DevProxy.modbusCfg[ch].RegNumber = entry.modbus_register;
                 U_DevProxy.modbusCfg[ch].RegEnc = entry.modbus_encoding;
                 U_DevProxy.modbusCfg[ch].RegSrc = (short)entry.modbus_source;
-                U_DevProxy.modbusCfg[ch].ValueType = (short)entry.modbus_type;
+                U_DevProxy.modbusCfg[ch].ValueType = entry.modbus_type;
 
                 if (entry.modbus_baud != U_DevProxy.modbusPortConfig.BaudRate)
                 {
                     if (Messages.ModbusConfig.NewModbusConfig)
                         U_DevProxy.modbusCfg[ch].BaudRateOverride = (short)(entry.modbus_baud / Messages.ModbusConfig.BAUDRATE_SCALING_FACTOR);
                     else
-                        U_DevProxy.modbusPortConfig.BaudRate = (int)entry.modbus_baud;
+                        U_DevProxy.modbusPortConfig.BaudRate = entry.modbus_baud;
                 }
                 else
                 {
@@ -81,7 +81,7 @@ namespace WelvoRix.Controls
                     if (Messages.ModbusConfig.NewModbusConfig)
                         U_DevProxy.modbusCfg[ch].ParityOverride = (short)(entry.modbus_parity + 1);
                     else
-                        U_DevProxy.modbusPortConfig.Parity = (int)entry.modbus_parity;
+                        U_DevProxy.modbusPortConfig.Parity = entry.modbus_parity;
                 }
                 else if (Messages.ModbusConfig.NewModbusConfig)
                     U_DevProxy.modbusCfg[ch].ParityOverride = 0;

@@ -589,10 +589,8 @@ namespace WelvoRix.Messages
 
                 foreach (Attribute a in attr)
                 {
-                    if (a is InterfaceVerAttribute)
+                    if (a is InterfaceVerAttribute ver)
                     {
-                        InterfaceVerAttribute ver = (InterfaceVerAttribute)a;
-
                         if (apiVersion != null)
                         {
                             if (apiVersion.Minor >= ver.Version.Minor)

@@ -74,8 +74,6 @@ public partial class DeviceInfoPage : ContentPage
     // Share device Info button
     async void Button_Clicked(object sender, EventArgs e)
     {
-        DateTime now = DateTime.Now;
-
         string fileName = "Device_" + U_DeviceProxy.modem_ID.IMEI + "_Info.csv";
         string filePath = Path.Combine(FileSystem.Current.AppDataDirectory, fileName);
         

@@ -16,11 +16,7 @@ namespace WelvoRix.UI_Bindings
                 {                    
 
                     TimeUtils.TimeHMS local = TimeUtils.DeviceToLocalTimezone(TimeUtils.ToTimeHMS(cfg.StartTime));
-                    TimeSpan d = new TimeSpan(local.Hours, local.Minutes, local.Seconds);
-
-
-
-                    return d;
+                    return new TimeSpan(local.Hours, local.Minutes, local.Seconds);
                 }
                 return new TimeSpan();
             }
@@ -29,13 +25,13 @@ namespace WelvoRix.UI_Bindings
                 Channel_Cfg? cfg = bindingSource as Channel_Cfg;
                 if (cfg != null)
                 {
-                    WelvoRix.Misc.TimeUtils.TimeHMS t = new WelvoRix.Misc.TimeUtils.TimeHMS();
+                    TimeUtils.TimeHMS t = new TimeUtils.TimeHMS();
 
                     t.Hours = value.Hours;
                     t.Minutes = value.Minutes;
                     t.Seconds = value.Seconds;
 
-                    WelvoRix.Misc.TimeUtils.TimeHMS dv = WelvoRix.Misc.TimeUtils.LocalTimezoneToDevice(t);
+                    TimeUtils.TimeHMS dv = TimeUtils.LocalTimezoneToDevice(t);
 
                     cfg.StartTime = TimeUtils.FromTimeHMS(dv);
                 }

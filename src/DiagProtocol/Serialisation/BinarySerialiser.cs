@@ -119,9 +119,8 @@ namespace DiagProtocol
             var attributes = Attribute.GetCustomAttributes(theObj.GetType().GetProperty(propName));
             foreach (var attribute in attributes)
             {
-                if (attribute is InterfaceVerAttribute)
+                if (attribute is InterfaceVerAttribute ver)
                 {
-                    InterfaceVerAttribute ver = (InterfaceVerAttribute)attribute;
                     return CheckInterface(ver.Version);
                 }
             }
@@ -134,9 +133,9 @@ namespace DiagProtocol
             var attributes = Attribute.GetCustomAttributes(theObj.GetType().GetProperty(propName));
             foreach (var attribute in attributes)
             {
-                if (attribute is FieldSizeAttribute)
+                if (attribute is FieldSizeAttribute fieldSize)
                 {
-                    sz = ((FieldSizeAttribute)attribute).GetLength();
+                    sz = fieldSize.GetLength();
                 }
             }
             return sz;
@@ -351,7 +350,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(double))
                     {
-                        double val = (double)BitConverter.ToDouble(xferArray, offset);
+                        double val = BitConverter.ToDouble(xferArray, offset);
                         if ((double)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);
@@ -361,7 +360,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(float))
                     {
-                        float val = (float)BitConverter.ToSingle(xferArray, offset);
+                        float val = BitConverter.ToSingle(xferArray, offset);
                         if ((float)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);
@@ -371,7 +370,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(int))
                     {
-                        int val = (int)BitConverter.ToInt32(xferArray, offset);
+                        int val = BitConverter.ToInt32(xferArray, offset);
                         if ((int)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);
@@ -381,7 +380,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(uint))
                     {
-                        uint val = (uint)BitConverter.ToUInt32(xferArray, offset);
+                        uint val = BitConverter.ToUInt32(xferArray, offset);
                         if ((uint)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);
@@ -391,7 +390,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(short))
                     {
-                        short val = (short)BitConverter.ToInt16(xferArray, offset);
+                        short val = BitConverter.ToInt16(xferArray, offset);
                         if ((short)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);
@@ -401,7 +400,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(ushort))
                     {
-                        ushort val = (ushort)BitConverter.ToUInt16(xferArray, offset);
+                        ushort val = BitConverter.ToUInt16(xferArray, offset);
                         if ((ushort)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);
@@ -411,7 +410,7 @@ namespace DiagProtocol
                     }
                     else if (theObj.GetType().GetProperty(propName).PropertyType == typeof(byte))
                     {
-                        byte val = (byte)xferArray[offset];
+                        byte val = xferArray[offset];
                         if ((byte)theObj.GetType().GetProperty(propName).GetValue(theObj) != val)
                         {
                             theObj.GetType().GetProperty(propName).SetValue(theObj, val);

@@ -318,7 +318,7 @@ namespace DiagProtocol
                 await adapter.ConnectToDeviceAsync(theDevice);
                 connectedDevice = theDevice;
                 connectedDevice.UpdateConnectionInterval(ConnectionInterval.High);
-                var mtu = await connectedDevice.RequestMtuAsync(247);
+                await connectedDevice.RequestMtuAsync(247);
 
                 deviceService = await connectedDevice.GetServiceAsync(deviceServiceGuid);
 
