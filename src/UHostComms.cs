@@ -510,9 +510,9 @@ namespace WelvoRix
                 }
                 if (enabled)
                 {
-                    byte[] buffer1 = obj.Block;
+                    byte[] buffer = obj.Block;
 
-                    res = await WriteData(obj.VA, buffer1, (uint)buffer1.Length);
+                    res = await WriteData(obj.VA, buffer, (uint)buffer.Length);
                 }
             }
             return res;
@@ -531,12 +531,12 @@ namespace WelvoRix
             bool res = false;
             if (ignoreConnectionState || ConnectedToDevice())
             {
-                byte[] buffer1 = msg.AllocReadBuffer();
+                byte[] buffer = msg.AllocReadBuffer();
                 if (msg.VA != 0)
                 {
-                    if (await ReadData(msg.VA, buffer1, (uint)buffer1.Length))
+                    if (await ReadData(msg.VA, buffer, (uint)buffer.Length))
                     {
-                        msg.ProcessReadBuffer(buffer1, 0);
+                        msg.ProcessReadBuffer(buffer, 0);
                         res = true;
                     }
                 }

@@ -2,8 +2,6 @@ using WelvoRix.Misc;
 using static WelvoRix.Misc.QuickConfig_DB;
 using WelvoRix.Pages;
 
-using U_DevProxy = WelvoRix.U_DeviceProxy;
-
 namespace WelvoRix.Controls
 {
     public partial class ChannelQuickConfigFrame : ContentView
@@ -46,47 +44,47 @@ namespace WelvoRix.Controls
 
         public void ConfigureChannel()
         {
-            U_DevProxy.channelCfg[ch].Type = entry.type;
-            U_DevProxy.channelCfg[ch].Label = entry.label;
-            U_DevProxy.channelCfg[ch].StartTime = TimeUtils.FromTimeHMS(TimeUtils.LocalTimezoneToDevice(TimeUtils.ToTimeHMS(entry.startime)));
-            U_DevProxy.channelCfg[ch].MeasurementInterval = entry.interval;
-            U_DevProxy.channelCfg[ch].WarmupPeriod = entry.warmup;
-            U_DevProxy.channelCfg[ch].Gain = entry.gain;
-            U_DevProxy.channelCfg[ch].Offset = entry.offset;
+            U_DeviceProxy.channelCfg[ch].Type = entry.type;
+            U_DeviceProxy.channelCfg[ch].Label = entry.label;
+            U_DeviceProxy.channelCfg[ch].StartTime = TimeUtils.FromTimeHMS(TimeUtils.LocalTimezoneToDevice(TimeUtils.ToTimeHMS(entry.startime)));
+            U_DeviceProxy.channelCfg[ch].MeasurementInterval = entry.interval;
+            U_DeviceProxy.channelCfg[ch].WarmupPeriod = entry.warmup;
+            U_DeviceProxy.channelCfg[ch].Gain = entry.gain;
+            U_DeviceProxy.channelCfg[ch].Offset = entry.offset;
 
             // Configure Modbus parameters
-            if (U_DevProxy.channelCfg[ch].Type == (int)Model.CHN_TYPE.MODBUS)
+            if (U_DeviceProxy.channelCfg[ch].Type == (int)Model.CHN_TYPE.MODBUS)
             {
-                U_DevProxy.modbusCfg[ch].BusAddress = entry.modbus_address;
-                U_DevProxy.modbusCfg[ch].RegNumber = entry.modbus_register;
-                U_DevProxy.modbusCfg[ch].RegEnc = entry.modbus_encoding;
-                U_DevProxy.modbusCfg[ch].RegSrc = (short)entry.modbus_source;
-                U_DevProxy.modbusCfg[ch].ValueType = entry.modbus_type;
+                U_DeviceProxy.modbusCfg[ch].BusAddress = entry.modbus_address;
+                U_DeviceProxy.modbusCfg[ch].RegNumber = entry.modbus_register;
+                U_DeviceProxy.modbusCfg[ch].RegEnc = entry.modbus_encoding;
+                U_DeviceProxy.modbusCfg[ch].RegSrc = (short)entry.modbus_source;
+                U_DeviceProxy.modbusCfg[ch].ValueType = entry.modbus_type;
 
-                if (entry.modbus_baud != U_DevProxy.modbusPortConfig.BaudRate)
+                if (entry.modbus_baud != U_DeviceProxy.modbusPortConfig.BaudRate)
                 {
                     if (Messages.ModbusConfig.NewModbusConfig)
-                        U_DevProxy.modbusCfg[ch].BaudRateOverride = (short)(entry.modbus_baud / Messages.ModbusConfig.BAUDRATE_SCALING_FACTOR);
+                        U_DeviceProxy.modbusCfg[ch].BaudRateOverride = (short)(entry.modbus_baud / Messages.ModbusConfig.BAUDRATE_SCALING_FACTOR);
                     else
-                        U_DevProxy.modbusPortConfig.BaudRate = entry.modbus_baud;
+                        U_DeviceProxy.modbusPortConfig.BaudRate = entry.modbus_baud;
                 }
                 else
                 {
                     if (Messages.ModbusConfig.NewModbusConfig)
-                        U_DevProxy.modbusCfg[ch].BaudRateOverride = 0;
+                        U_DeviceProxy.modbusCfg[ch].BaudRateOverride = 0;
                 }
 
-                if (entry.modbus_parity != U_DevProxy.modbusPortConfig.Parity)
+                if (entry.modbus_parity != U_DeviceProxy.modbusPortConfig.Parity)
                 {
                     if (Messages.ModbusConfig.NewModbusConfig)
-                        U_DevProxy.modbusCfg[ch].ParityOverride = (short)(entry.modbus_parity + 1);
+                        U_DeviceProxy.modbusCfg[ch].ParityOverride = (short)(entry.modbus_parity + 1);
                     else
-                        U_DevProxy.modbusPortConfig.Parity = entry.modbus_parity;
+                        U_DeviceProxy.modbusPortConfig.Parity = entry.modbus_parity;
                 }
                 else if (Messages.ModbusConfig.NewModbusConfig)
-                    U_DevProxy.modbusCfg[ch].ParityOverride = 0;
+                    U_DeviceProxy.modbusCfg[ch].ParityOverride = 0;
 
-                U_DevProxy.ChannelTypeChanged(ch);
+                U_DeviceProxy.ChannelTypeChanged(ch);
             }
         }
 

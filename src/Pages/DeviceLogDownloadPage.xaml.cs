@@ -18,12 +18,12 @@ public partial class DeviceLogDownloadPage : ContentPage
         InitializeComponent();
         Model_Title_LB.BindingContext = modelString;
 
-        DateTime dateTime = DateTime.Now;
-        DateTime dateTime1 = dateTime.AddDays(-1);
-        From_DP.Date = dateTime1.Date;
-        From_TP.Time = dateTime1 - dateTime1.Date;
-        To_DP.Date = dateTime.Date;
-        To_TP.Time = dateTime - dateTime.Date;
+        DateTime now = DateTime.Now;
+        DateTime dayBefore = now.AddDays(-1);
+        From_DP.Date = dayBefore.Date;
+        From_TP.Time = dayBefore - dayBefore.Date;
+        To_DP.Date = now.Date;
+        To_TP.Time = now - now.Date;
 
         U_Datalog.DataLogEventHandler += U_Datalog_DataLogEventHandler;
     }

@@ -8,36 +8,32 @@ namespace WelvoRix.UI_Bindings {
 
         public override string PropertyString {
             get {
-                var _this = (ModbusConfig)bindingSource;
+                var modbusCfg = (ModbusConfig)bindingSource;
                 var stringIdx = 0;
                 try {
-                    stringIdx = RAW_TO_ENDIAN_ENC[(_this.ValueType, NewModbusConfig, _this.RegEnc)];
+                    stringIdx = RAW_TO_ENDIAN_ENC[(modbusCfg.ValueType, NewModbusConfig, modbusCfg.RegEnc)];
                 }
                 catch (Exception) {
                 }
                 return U_StringTable.ModbusValueEncodingStr[stringIdx];
             }
             set {
-                var _this = (ModbusConfig)bindingSource;
-                int regEnc = 0;
-                int valueType = 1;
+                var modbusCfg = (ModbusConfig)bindingSource;
+                int stringIdx = 0;
+                int regEnc = 1;
                 foreach (var kp in U_StringTable.ModbusValueEncodingStr) {
                     if (value?.Equals(kp.Value) == true) {
-                        regEnc = kp.Key;
+                        stringIdx = kp.Key;
                         break;
                     }
                 }
                 foreach (var kp in RAW_TO_ENDIAN_ENC) {
-                    var valueTypeTmp = kp.Key.ValueType;
-                    var cfg = kp.Key.UseNewModbusCfg;
-                    var regEncTmp = kp.Key.RegisterValueEncoding;
-                    var stringIdx = kp.Value;
-                    if (valueTypeTmp == _this.ValueType && cfg == NewModbusConfig && stringIdx == regEnc) {
-                        valueType = regEncTmp;
+                    if (kp.Key.ValueType == modbusCfg.ValueType && kp.Key.UseNewModbusCfg == NewModbusConfig && kp.Value == stringIdx) {
+                        regEnc = kp.Key.RegisterValueEncoding;
                         break;
                     }
                 }
-                _this.RegEnc = valueType;
+                modbusCfg.RegEnc = regEnc;
             }
         }
 

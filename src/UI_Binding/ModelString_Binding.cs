@@ -8,11 +8,11 @@ namespace WelvoRix.UI_Bindings {
 
         public override string PropertyString {
             get {
-                var _this = (U_StationInfo)bindingSource;
+                var stationInfo = (U_StationInfo)bindingSource;
                 if (UHostComms.ConnectedToApp() == false) {
                     return "";
                 }
-                return U_StringTable.U_StationInfo_Model(_this);
+                return U_StringTable.U_StationInfo_Model(stationInfo);
             }
         }
     }

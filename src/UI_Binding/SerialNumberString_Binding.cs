@@ -8,9 +8,8 @@ namespace WelvoRix.UI_Bindings {
 
         public override string PropertyString {
             get {
-                var _this = (U_SerialNumber)bindingSource;
-                var enc = new SerialNumberEncoding(_this.SerialNumber);
-                return enc.ToString();
+                var serial = (U_SerialNumber)bindingSource;
+                return new SerialNumberEncoding(serial.SerialNumber).ToString();
             }
         }
     }
