@@ -454,12 +454,12 @@ namespace WelvoRix
             //Configure the UDP protocol stream embedded UDP tunnel to the UDP addon board if it is present.
             if (U_DeviceMessageInfo.CheckInterfaceLevel(28))
             {
-                if(protocol is DiagProtocol.UT_Protocol_Basic ptbase)
+                if(protocol is UT_Protocol_Basic ptbase)
                 {
                     //Selecting the UDP DLL forces the response only protocol mode to allow responses
                     //only to be interpretted for UDP messages.  The ACK status has been eliminated from
                     //the UDP stream.
-                    ptbase.dll = new DiagProtocol.UT_DLL_Slip_V1();
+                    ptbase.dll = new UT_DLL_Slip_V1();
                 }
 
             }
@@ -633,6 +633,7 @@ namespace WelvoRix
                 {
                     return protocol.ReadAttempt;
                 }
+                else
                 {
                     return 0;
                 }

@@ -27,13 +27,13 @@ public partial class ChannelConfigPage : ContentPage
         }
     }
 
-	ModelString_Binding modelString = new(WelvoRix.U_DeviceProxy.stationInfo);
+	ModelString_Binding modelString = new(U_DeviceProxy.stationInfo);
 
 	void ChannelIDUpdated()
 	{
 		Title_LB.Text = $"Channel {channelID + 1}";
-		Channel_Label_LB.Text = $"{channelID + 1}. {WelvoRix.U_DeviceProxy.channelCfg[channelID].Label}";
-		Channel_Type_LB.Text = $"({new ChannelType_Mapping.Channel_VTypeMapDefnItem(WelvoRix.U_DeviceProxy.channelCfg[channelID], WelvoRix.U_DeviceProxy.SDI12Cfg[channelID])})";
+		Channel_Label_LB.Text = $"{channelID + 1}. {U_DeviceProxy.channelCfg[channelID].Label}";
+		Channel_Type_LB.Text = $"({new ChannelType_Mapping.Channel_VTypeMapDefnItem(U_DeviceProxy.channelCfg[channelID], U_DeviceProxy.SDI12Cfg[channelID])})";
 		ChannelQuickSetup_FRM.IsVisible = U_DeviceProxy.stationInfo.Model == U_StationInfo.MODEL_SWITCH || U_DeviceProxy.stationInfo.Model == U_StationInfo.MODEL_EMT;
 	}
 

@@ -3,7 +3,7 @@ using static WelvoRix.Messages.ModbusConfig;
 
 namespace WelvoRix.UI_Bindings {
     class ModbusEncodingString_Binding : BindingUIProperty {
-        public ModbusEncodingString_Binding(Messages.ModbusConfig cfg) : base(cfg) {
+        public ModbusEncodingString_Binding(ModbusConfig cfg) : base(cfg) {
         }
 
         public override string PropertyString {
